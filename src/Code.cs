@@ -1,0 +1,49 @@
+using System;
+using System.IO;
+using System.Security.Cryptography;
+using System.Text;
+
+public class Code
+{
+    private static byte[] Keys = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+
+    public static string DecryptDES(string decryptString, string decryptKey)
+    {
+        try
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(decryptKey);
+            byte[] keys = Keys;
+            byte[] inputBuffer = Convert.FromBase64String(decryptString);
+            DESCryptoServiceProvider provider = new DESCryptoServiceProvider();
+            MemoryStream stream = new MemoryStream();
+            CryptoStream stream2 = new CryptoStream(stream, provider.CreateDecryptor(bytes, keys), CryptoStreamMode.Write);
+            stream2.Write(inputBuffer, 0, inputBuffer.Length);
+            stream2.FlushFinalBlock();
+            return Encoding.UTF8.GetString(stream.ToArray());
+        }
+        catch
+        {
+            return decryptString;
+        }
+    }
+
+    public static string EncryptDES(string encryptString, string encryptKey)
+    {
+        try
+        {
+            byte[] bytes = Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
+            byte[] keys = Keys;
+            byte[] buffer = Encoding.UTF8.GetBytes(encryptString);
+            DESCryptoServiceProvider provider = new DESCryptoServiceProvider();
+            MemoryStream stream = new MemoryStream();
+            CryptoStream stream2 = new CryptoStream(stream, provider.CreateEncryptor(bytes, keys), CryptoStreamMode.Write);
+            stream2.Write(buffer, 0, buffer.Length);
+            stream2.FlushFinalBlock();
+            return Convert.ToBase64String(stream.ToArray());
+        }
+        catch
+        {
+            return encryptString;
+        }
+    }
+}
