@@ -20,7 +20,7 @@ public class Music : MonoBehaviour
             dic.Add(acs[i].name,acs[i]);
         }
     }
-    public void Play(string nickname,bool bg)
+    public void Play(string nickname,bool bg = false)
     {
         if (bg)
         {

@@ -1716,8 +1716,8 @@ public class ViewStock : MonoBehaviour {
         }
         // Adds 20% of the price range as padding on both sides. Prices from 100 to 150 give a y
         // axis from 90 to 160.
-        float num = ((float)(max - min)) * 0.2f;
-        wmg.yAxisMinValue = (float)min - num;
-        wmg.yAxisMaxValue = (float)max + num;
+        float padding = ((float)(max - min)) * 0.2f;
+        wmg.yAxisMinValue = (float)min - padding;
+        wmg.yAxisMaxValue = (float)max + padding;
     }
 }
