@@ -16,6 +16,7 @@ public class StartGame : MonoBehaviour
         vs.music = GetComponent<Music>();
         vs.music.Init();
         vs.music.Play("开屏音乐-金钱", true);
+        transform.Find("Stock/MusicMute").GetComponent<Button>().onClick.AddListener(vs.music.Pause);
         List<string> list = new List<string>() {
             "当你在凝视深渊的时候，深渊也正在凝视你。",
             "其实人跟树是一样的，越是向往高处的阳光，它的根就越要伸向黑暗的地底。",

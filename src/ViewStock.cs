@@ -95,14 +95,14 @@ public class ViewStock : MonoBehaviour {
             PlayerPrefs.SetString("ST4", string.Empty);
             PlayerPrefs.SetString("ST5", string.Empty);
             PlayerPrefs.SetString("ST6", string.Empty);
-            PlayerPrefs.SetString("gold1", true.ToString());
-            PlayerPrefs.SetString("gold2", true.ToString());
-            PlayerPrefs.SetString("gold3", true.ToString());
-            PlayerPrefs.SetString("gold4", true.ToString());
-            PlayerPrefs.SetString("gold5", true.ToString());
-            PlayerPrefs.SetString("gold6", true.ToString());
-            PlayerPrefs.SetString("gold7", true.ToString());
-            PlayerPrefs.SetString("gold8", true.ToString());
+            PlayerPrefs.SetString("gold1", false.ToString());
+            PlayerPrefs.SetString("gold2", false.ToString());
+            PlayerPrefs.SetString("gold3", false.ToString());
+            PlayerPrefs.SetString("gold4", false.ToString());
+            PlayerPrefs.SetString("gold5", false.ToString());
+            PlayerPrefs.SetString("gold6", false.ToString());
+            PlayerPrefs.SetString("gold7", false.ToString());
+            PlayerPrefs.SetString("gold8", false.ToString());
             PlayerPrefs.SetString("SaveGame", string.Empty);
 
         }
@@ -136,6 +136,7 @@ public class ViewStock : MonoBehaviour {
             bool.TryParse(PlayerPrefs.GetString("gold5"), out gold5);
             bool.TryParse(PlayerPrefs.GetString("gold6"), out gold6);
             bool.TryParse(PlayerPrefs.GetString("gold7"), out gold7);
+            bool.TryParse(PlayerPrefs.GetString("gold8"), out gold8);
         }
         else
         {
@@ -208,6 +209,7 @@ public class ViewStock : MonoBehaviour {
         RegisterButton();
         UpdateUI();
         this.StartCoroutine(music.RandomPlay());
+        InvokeRepeating("RefreshTime", 1, 1);
     }
     void Update()
     {
@@ -344,7 +346,7 @@ public class ViewStock : MonoBehaviour {
         {
             if(cc[1].Length>2)
             {
-                if(lastnum<=9.99999999999999E+14)
+                if(lastnum<=1E+16)
                 {
                     result = result.Remove(result.Length - 2, 1);
                 }
@@ -561,6 +563,10 @@ public class ViewStock : MonoBehaviour {
                 ShowTip("一周的花天酒地\n你总共消耗了" + GetNum(player.weekPay) + "元开支");
             }
         }
+        if (cost)
+        {
+            player.currentGold -= player.refreshCost;
+        }
         // Cash below zero opens the end panel. Stock holdings are not counted in this check.
         if(player.currentGold<0)
         {
@@ -576,7 +582,8 @@ public class ViewStock : MonoBehaviour {
     }
     /// <summary>
     /// Sums the floored market value of all held stocks and writes each one into consecutive
-    /// Stock1.. slots. MakeStockConfig reads these slots back, seven at most.
+    /// Stock1.. slots, emptying the slots after them. MakeStockConfig reads these slots back, seven
+    /// at most.
     /// </summary>
     private void GetAllGold()
     {
@@ -595,6 +602,10 @@ public class ViewStock : MonoBehaviour {
                     PlayerPrefs.SetString("Stock" + count, JsonUtility.ToJson(st.Value));
                 }
             }
+        }
+        for (int i = count + 1; i <= 7; i++)
+        {
+            PlayerPrefs.SetString("Stock" + i, string.Empty);
         }
         player.allGold = player.currentGold + allstockgold;
         UpdateUI();
@@ -1043,6 +1054,9 @@ public class ViewStock : MonoBehaviour {
             // close over this key and not an earlier one.
             var key = list[UnityEngine.Random.Range(0, list.Count)];
             transform.parent.Find("Box/MagicBox/NewContentText").GetComponent<Text>().text = key;
+            transform.parent.Find("Box/MagicBox/OpenBox").gameObject.SetActive(false);
+            transform.parent.Find("Box/MagicBox/Yes").gameObject.SetActive(true);
+            transform.parent.Find("Box/MagicBox/No").gameObject.SetActive(true);
             Button b= transform.parent.Find("Box/MagicBox/Yes").GetComponent<Button>();
             b.onClick.RemoveAllListeners();
             b.onClick.AddListener(() =>
@@ -1162,8 +1176,8 @@ public class ViewStock : MonoBehaviour {
         else if (!gold7 && player.allGold > 1000000000000 && player.allGold <= 9000000000000000)
         {
             gold7 = true;
-            player.weekIncome = 1;
             ShowTip("<color=red><size=25>我最后悔的一件事就是来这炒股</size></color>\n\n收入:" + GetNum(player.weekIncome) + "→" + 1);
+            player.weekIncome = 1;
             PlayerPrefs.SetString("gold7", gold7.ToString());
         }
         else if (!gold8 && player.allGold > 9000000000000000)
@@ -1605,7 +1619,7 @@ public class ViewStock : MonoBehaviour {
                     textnum += 1;
                     if (down != null)
                     {
-                        if(tr!=null)
+                        if(!showt)
                         {
                             down.rank = up.rank+2;
                         }
@@ -1627,6 +1641,10 @@ public class ViewStock : MonoBehaviour {
                     isopen3 = false;
                 }
             }
+        }
+        for (int i = 0; i < 10; i++)
+        {
+            transform.Find("Ranklist/Image/Ranklist" + i).gameObject.SetActive(i < length);
         }
         transform.Find("Ranklist/Image/Ranklist10").gameObject.SetActive(isopen1);
         transform.Find("Ranklist/Image/Ranklist11").gameObject.SetActive(isopen2);
