@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -259,7 +260,7 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void GetNumFormatsMoneyInItsUnits()
+    public void GetNumFormatsMoneyInItsUnitsAndReadsThemBack()
     {
         NewGame(1);
         Assert.Equal("500", Vs.GetNum(500.7));
@@ -270,5 +271,7 @@ public class JobTests : GameTest
         Assert.Equal("1500兆", Vs.GetNum(1.5e15));
         Assert.Equal("2e16", Vs.GetNum(2e16));
         Assert.Equal("7", Vs.GetNum(7, true));
+        var parse = typeof(ViewStock).GetMethod("GetNum", BindingFlags.Instance | BindingFlags.NonPublic, new[] { typeof(string) });
+        Assert.Equal(new[] { 0, 42, 12300, 1.5e8, 2e12 }, new[] { "", "42", "1.23万", "1.50亿", "2兆" }.Select(t => (double)parse.Invoke(Vs, new object[] { t })));
     }
 }
