@@ -33,6 +33,7 @@ public static class Host
             {
                 Console.WriteLine(e is ArgumentException ? e.Message : e.ToString());
             }
+            PlayerPrefs.Save();
         }
     }
 

@@ -404,7 +404,7 @@ namespace UnityEngine
         public static string deviceUniqueIdentifier => Convert.ToHexString(System.Security.Cryptography.MD5.HashData(System.Text.Encoding.UTF8.GetBytes(Environment.MachineName))).ToLowerInvariant();
     }
 
-    /// <summary>Kept in memory; the host names a file to keep them in across runs.</summary>
+    /// <summary>Kept in memory; the host names a file that keeps them across runs.</summary>
     public static class PlayerPrefs
     {
         private static Dictionary<string, string> prefs = new Dictionary<string, string>();
@@ -424,11 +424,13 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             prefs[key] = value;
-            if (file != null)
-            {
-                Directory.CreateDirectory(Path.GetDirectoryName(file));
-                File.WriteAllText(file, JsonSerializer.Serialize(prefs));
-            }
+        }
+
+        /// <summary>Writes them to the host's file.</summary>
+        public static void Save()
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, JsonSerializer.Serialize(prefs));
         }
 
         public static void DeleteAll()
