@@ -46,8 +46,10 @@ namespace UnityEngine
         {
             GameObject go = obj as GameObject;
             go.transform.parent = null;
-            SceneManager.roots.Remove(go);
-            go.MarkDestroyed();
+            foreach (GameObject g in go.Tree())
+            {
+                g.destroyed = true;
+            }
         }
     }
 
@@ -109,14 +111,6 @@ namespace UnityEngine
         internal IEnumerable<GameObject> Tree()
         {
             return new[] { this }.Concat(transform.children.SelectMany(c => c.gameObject.Tree()));
-        }
-
-        internal void MarkDestroyed()
-        {
-            foreach (GameObject g in Tree())
-            {
-                g.destroyed = true;
-            }
         }
     }
 
@@ -238,8 +232,8 @@ namespace UnityEngine
             public float rate;
         }
 
-        internal static List<Routine> routines = new List<Routine>();
-        internal static List<Repeat> invokes = new List<Repeat>();
+        internal static readonly List<Routine> routines = new List<Routine>();
+        internal static readonly List<Repeat> invokes = new List<Repeat>();
         internal static double time;
         internal static readonly HashSet<KeyCode> keysDown = new HashSet<KeyCode>();
 
@@ -289,12 +283,6 @@ namespace UnityEngine
             if (!r.steps.MoveNext()) return;
             r.resumeAt = time + (r.steps.Current is WaitForSeconds w ? w.seconds : 0);
             routines.Add(r);
-        }
-
-        internal static void Clear()
-        {
-            routines.Clear();
-            invokes.Clear();
         }
 
         private static void Call(MonoBehaviour b, string method)
@@ -500,11 +488,9 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public string state;
-
+        /// <summary>Nothing is animated.</summary>
         public void Play(string stateName)
         {
-            state = stateName;
         }
     }
 
@@ -566,7 +552,6 @@ namespace UnityEngine.SceneManagement
             {
                 Object.Destroy(root);
             }
-            Engine.Clear();
             scenes[sceneName]();
         }
     }
