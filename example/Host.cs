@@ -18,7 +18,7 @@ public static class Host
 
     public static void Main()
     {
-        PlayerPrefs.UseFile(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "StockGame", "PlayerPrefs.json"));
+        PlayerPrefs.UseFile(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "StockGame", "PlayerPrefs.json"));
         Start();
         Console.WriteLine(Run("help"));
         string line;
