@@ -107,12 +107,24 @@ public static class Host
         return string.Empty;
     }
 
-    /// <summary>Each shown Text's text, Image's sprite and Button that is not interactable under a path.</summary>
+    /// <summary>
+    /// Each shown Text's text, Image's sprite and Button that is not interactable under a path, what a
+    /// shown chart draws and each shown mark (an object with no component and no children); without a
+    /// path, last, the clip each AudioSource root last started.
+    /// </summary>
     private static string Show(string path)
     {
         List<string> lines = new List<string>();
         Transform root = Find(path);
         if (root.gameObject.activeInHierarchy) Describe(root, path, lines);
+        if (path.Length == 0)
+        {
+            foreach (GameObject g in SceneManager.roots)
+            {
+                AudioSource source = g.GetComponent<AudioSource>();
+                if (source?.playing != null) lines.Add(g.name + ": [" + source.playing.name + "]" + (source.mute ? " (muted)" : string.Empty));
+            }
+        }
         return string.Join("\n", lines);
     }
 
@@ -123,6 +135,14 @@ public static class Host
         Sprite sprite = t.GetComponent<Image>()?.sprite;
         if (sprite != null) lines.Add(path + ": [" + sprite.name + "]");
         if (t.GetComponent<Button>()?.interactable == false) lines.Add(path + ": (not interactable)");
+        WMG_Axis_Graph graph = t.GetComponent<WMG_Axis_Graph>();
+        if (graph != null)
+        {
+            lines.Add(path + ": labels " + string.Join(",", graph.xAxisLabels));
+            lines.Add(path + ": y " + graph.yAxisMinValue + ".." + graph.yAxisMaxValue);
+            lines.Add(path + ": points " + string.Join(",", t.GetComponent<WMG_Series>().pointValues.Select(p => p.y)));
+        }
+        if (t.gameObject.components.Count == 0 && t.childCount == 0) lines.Add(path + ": (shown)");
         for (int i = 0; i < t.childCount; i++)
         {
             Transform child = t.GetChild(i);

@@ -18,6 +18,8 @@ public class JobTests : GameTest
         Run("click Start/Re");
         Assert.False(Shown("Start"));
         Assert.True(Shown("SelectRole"));
+        Run("click SelectRole/Role1");
+        Assert.Equal("SelectRole/Role1/Selection: (shown)", Run("show SelectRole"));
     }
 
     [Theory]
@@ -132,6 +134,10 @@ public class JobTests : GameTest
         Assert.Equal(7, Vs.ws.pointValues.Count);
         Assert.Equal((float)st.currentPrice, Vs.ws.pointValues.Last().y);
         Assert.Equal(Date.Day.ToString(), Vs.wmg.xAxisLabels.Last());
+        string[] chart = Run("show Stock/StackedLineGraph").Split('\n');
+        Assert.Matches("^Stock/StackedLineGraph: labels (\\d+,){6}" + Date.Day + "$", chart[0]);
+        Assert.Equal("Stock/StackedLineGraph: y " + Vs.wmg.yAxisMinValue + ".." + Vs.wmg.yAxisMaxValue, chart[1]);
+        Assert.EndsWith("," + (float)st.currentPrice, chart[2]);
         Assert.Equal(" is not interactable", Run("click Stock/StackedLineGraph/fifteen").Replace("Stock/StackedLineGraph/fifteen", ""));
         Vs.dayCount = 30;
         Run("key Space");
@@ -164,7 +170,7 @@ public class JobTests : GameTest
         Assert.True(Shown("Stock/Ranklist"));
         Assert.Equal("钱多多", TextOf("Stock/Ranklist/Image/Ranklist0/nickname"));
         Assert.Equal(P.nickName, TextOf("Stock/Ranklist/Image/Ranklist11/nickname"));
-        Assert.True(Shown("Stock/Ranklist/Image/Ranklist11/Selection"));
+        Assert.Contains("Stock/Ranklist/Image/Ranklist11/Selection: (shown)", Run("show Stock/Ranklist"));
         Assert.Equal("900万", TextOf("Stock/Ranklist/Image/Ranklist12/rank"));
         Run("click Stock/Ranklist/player");
         Assert.Equal(new[] { "加载成功", "游戏超过一年将会计入排行榜" }, Tips().TakeLast(2));
@@ -223,6 +229,7 @@ public class JobTests : GameTest
         Run("click Stock/MusicMute");
         Assert.Equal("关", SpriteOf("Stock/MusicMute"));
         Assert.True(Bg.mute);
+        Assert.EndsWith("\nCube (1): [" + Bg.playing.name + "] (muted)", Run("show"));
         Assert.True(GameObject.Find("Cube").GetComponent<AudioSource>().mute);
         Run("click Stock/MusicMute");
         Assert.Equal("开", SpriteOf("Stock/MusicMute"));
