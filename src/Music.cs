@@ -43,7 +43,7 @@ public class Music : MonoBehaviour
     IEnumerator WaitBG(float time) {
         BGsource.mute = true;
         yield return new WaitForSeconds(time);
-        BGsource.mute = false;
+        BGsource.mute = muteState;
     }
     public IEnumerator RandomPlay() {
         AudioClip ac = dic[UnityEngine.Random.Range(0,2) == 1?"游戏内音乐01":"游戏内音乐02"];

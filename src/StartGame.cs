@@ -45,14 +45,14 @@ public class StartGame : MonoBehaviour
             str = PlayerPrefs.GetString("SaveGame");
             transform.Find("Start").gameObject.SetActive(false);
             transform.Find("SelectRole").gameObject.SetActive(false);
-            transform.Find("BG").gameObject.SetActive(true);
-            transform.Find("Box").gameObject.SetActive(true);
-            transform.Find("Stock").gameObject.SetActive(true);
             if (string.IsNullOrEmpty(str))
             {
                 save = false;
             }
             else {
+                transform.Find("BG").gameObject.SetActive(true);
+                transform.Find("Box").gameObject.SetActive(true);
+                transform.Find("Stock").gameObject.SetActive(true);
                 vs.StartGame(str, save,Job.Director);
                 return;
             }

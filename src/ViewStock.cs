@@ -1121,7 +1121,7 @@ public class ViewStock : MonoBehaviour {
         // threshold.
         bool can = player.allGold > player.nextAllGold;
         t.transform.parent.Find("OpenBox").GetComponent<Button>().interactable = can;
-        t.text = can ? "花费" + GetNum(player.nextAllGold * 0.1) : "开启条件:总资产>" + GetNum(player.nextAllGold);
+        t.text = can ? "花费" + GetNum(player.allGold * 0.1) : "开启条件:总资产>" + GetNum(player.nextAllGold);
     }
 
     /// <summary>
@@ -1446,7 +1446,7 @@ public class ViewStock : MonoBehaviour {
     {
         int index = UnityEngine.Random.Range(0, nicklist.Count);
         string result = nicklist[index].Replace("\r\n", string.Empty);
-        nicklist.Remove(result);
+        nicklist.RemoveAt(index);
         return result;
     }
     public void MakeRanklistConfig(bool save)

@@ -191,7 +191,7 @@ public class JobTests : GameTest
         NewGame(1);
         P.currentGold = 2000000;
         Run("key Q");
-        Assert.Equal("花费10万", TextOf("Box/MagicBox/CostText"));
+        Assert.Equal("花费20万", TextOf("Box/MagicBox/CostText"));
         double all = P.allGold;
         Run("click Box/MagicBox/OpenBox");
         Assert.Equal(2000000 - all * 0.1, P.currentGold);
