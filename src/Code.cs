@@ -12,11 +12,10 @@ public class Code
         try
         {
             byte[] bytes = Encoding.UTF8.GetBytes(decryptKey);
-            byte[] keys = Keys;
             byte[] inputBuffer = Convert.FromBase64String(decryptString);
             DESCryptoServiceProvider provider = new DESCryptoServiceProvider();
             MemoryStream stream = new MemoryStream();
-            CryptoStream stream2 = new CryptoStream(stream, provider.CreateDecryptor(bytes, keys), CryptoStreamMode.Write);
+            CryptoStream stream2 = new CryptoStream(stream, provider.CreateDecryptor(bytes, Keys), CryptoStreamMode.Write);
             stream2.Write(inputBuffer, 0, inputBuffer.Length);
             stream2.FlushFinalBlock();
             return Encoding.UTF8.GetString(stream.ToArray());
@@ -32,11 +31,10 @@ public class Code
         try
         {
             byte[] bytes = Encoding.UTF8.GetBytes(encryptKey.Substring(0, 8));
-            byte[] keys = Keys;
             byte[] buffer = Encoding.UTF8.GetBytes(encryptString);
             DESCryptoServiceProvider provider = new DESCryptoServiceProvider();
             MemoryStream stream = new MemoryStream();
-            CryptoStream stream2 = new CryptoStream(stream, provider.CreateEncryptor(bytes, keys), CryptoStreamMode.Write);
+            CryptoStream stream2 = new CryptoStream(stream, provider.CreateEncryptor(bytes, Keys), CryptoStreamMode.Write);
             stream2.Write(buffer, 0, buffer.Length);
             stream2.FlushFinalBlock();
             return Convert.ToBase64String(stream.ToArray());

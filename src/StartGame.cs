@@ -94,7 +94,6 @@ public class StartGame : MonoBehaviour
             transform.Find("BG").gameObject.SetActive(true);
             transform.Find("Box").gameObject.SetActive(true);
             transform.Find("Stock").gameObject.SetActive(true);
-            Player p = new Player();
             Job j = Job.Director;
             transform.Find("Stock/RolePanel/AddressImage").GetComponent<Image>().sprite = Resources.Load<Sprite>("Config/Icon/Address1");
             if (job == 1)

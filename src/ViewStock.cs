@@ -483,9 +483,7 @@ public class ViewStock : MonoBehaviour {
             }
             else
             {
-                List<double> ldcl = new List<double>();
-
-                dichistory.Add(st.nickName, ldcl);
+                dichistory.Add(st.nickName, new List<double>());
             }
             // i is the position in the day's list, so ST slots are rewritten in display order and
             // StartGame reads back ST0 to ST6.
@@ -558,8 +556,7 @@ public class ViewStock : MonoBehaviour {
             }
             else
             {
-                double rand = player.weekPay;
-                player.currentGold -= Math.Floor(rand);
+                player.currentGold -= Math.Floor(player.weekPay);
                 ShowTip("一周的花天酒地\n你总共消耗了" + GetNum(player.weekPay) + "元开支");
             }
         }
