@@ -5,7 +5,7 @@ using System.Text;
 
 public class Code
 {
-    private static byte[] Keys = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
+    private static byte[] IV = new byte[] { 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00, 0x00 };
 
     public static string DecryptDES(string decryptString, string decryptKey)
     {
@@ -15,9 +15,9 @@ public class Code
             byte[] inputBuffer = Convert.FromBase64String(decryptString);
             DESCryptoServiceProvider provider = new DESCryptoServiceProvider();
             MemoryStream stream = new MemoryStream();
-            CryptoStream stream2 = new CryptoStream(stream, provider.CreateDecryptor(bytes, Keys), CryptoStreamMode.Write);
-            stream2.Write(inputBuffer, 0, inputBuffer.Length);
-            stream2.FlushFinalBlock();
+            CryptoStream cryptoStream = new CryptoStream(stream, provider.CreateDecryptor(bytes, IV), CryptoStreamMode.Write);
+            cryptoStream.Write(inputBuffer, 0, inputBuffer.Length);
+            cryptoStream.FlushFinalBlock();
             return Encoding.UTF8.GetString(stream.ToArray());
         }
         catch
@@ -34,9 +34,9 @@ public class Code
             byte[] buffer = Encoding.UTF8.GetBytes(encryptString);
             DESCryptoServiceProvider provider = new DESCryptoServiceProvider();
             MemoryStream stream = new MemoryStream();
-            CryptoStream stream2 = new CryptoStream(stream, provider.CreateEncryptor(bytes, Keys), CryptoStreamMode.Write);
-            stream2.Write(buffer, 0, buffer.Length);
-            stream2.FlushFinalBlock();
+            CryptoStream cryptoStream = new CryptoStream(stream, provider.CreateEncryptor(bytes, IV), CryptoStreamMode.Write);
+            cryptoStream.Write(buffer, 0, buffer.Length);
+            cryptoStream.FlushFinalBlock();
             return Convert.ToBase64String(stream.ToArray());
         }
         catch
