@@ -396,15 +396,15 @@ public class ViewStock : MonoBehaviour {
         player.time = GetDate();
         // Only the stock named by next is placed first here. EnableOther then appends owned stocks
         // and random fillers until there are seven.
-        List<Stock> lsl = new List<Stock>();
+        List<Stock> shown = new List<Stock>();
         if (next != "first")
         {
-            lsl.Add(stock[next]);
+            shown.Add(stock[next]);
         }
-        EnableOther(lsl);
-        for (int i = 0; i < lsl.Count; i++)
+        EnableOther(shown);
+        for (int i = 0; i < shown.Count; i++)
         {
-            Stock st = lsl[i];
+            Stock st = shown[i];
             st.currentPrice = newprice[st.nickName];
             // The stock whose content was announced as next gets the larger move. Its range is
             // three times the normal shift range, and the direction comes from attribute. A 5%
@@ -572,7 +572,7 @@ public class ViewStock : MonoBehaviour {
         GetAllGold();
         // The next announced content is drawn from the stocks shown today, so the boosted stock is
         // always one that is visible on the next refresh.
-        List<string> list = lsl.Select(t => t.content).ToList();
+        List<string> list = shown.Select(t => t.content).ToList();
         next = list[UnityEngine.Random.Range(0, list.Count)];
         UseText(transform.Find("NewContentText").GetComponent<Text>(), next);
         UpdateBoxCondition(transform.parent.Find("Box/MagicBox/CostText").GetComponent<Text>());
@@ -613,7 +613,7 @@ public class ViewStock : MonoBehaviour {
     /// retries on duplicates by stepping i back. At least seven stocks must be configured, or
     /// filling never ends.
     /// </summary>
-    private void EnableOther(List<Stock> lsl)
+    private void EnableOther(List<Stock> shown)
     {
         List<Stock> allstock = stock.Values.ToList();
         for (int i = 0; i < allstock.Count; i++)
@@ -622,16 +622,16 @@ public class ViewStock : MonoBehaviour {
             if (item.count > 0)
             {
                 bool another = false;
-                for (int j = 0; j < lsl.Count; j++)
+                for (int j = 0; j < shown.Count; j++)
                 {
-                    if (lsl[j].nickName == item.nickName)
+                    if (shown[j].nickName == item.nickName)
                     {
                         another = true;
                     }
                 }
                 if (!another)
                 {
-                    lsl.Add(item);
+                    shown.Add(item);
                     item.node.gameObject.SetActive(true);
                 }
             }
@@ -642,15 +642,15 @@ public class ViewStock : MonoBehaviour {
         }
         for (int i = 0; i < 7; i++)
         {
-            if (lsl.Count == 7)
+            if (shown.Count == 7)
             {
                 break;
             }
             var item = allstock[UnityEngine.Random.Range(0, allstock.Count)];
             bool flag = false;
-            for (int j = 0; j < lsl.Count; j++)
+            for (int j = 0; j < shown.Count; j++)
             {
-                if (lsl[j].nickName == item.nickName)
+                if (shown[j].nickName == item.nickName)
                 {
                     flag = true;
                 }
@@ -662,7 +662,7 @@ public class ViewStock : MonoBehaviour {
             else
             {
                 item.node.gameObject.SetActive(true);
-                lsl.Add(item);
+                shown.Add(item);
             }
         }
         if (next != "first")
@@ -671,7 +671,7 @@ public class ViewStock : MonoBehaviour {
         }
         // The first listed stock becomes the selection, and the buy/sell controls are moved under
         // its node.
-        currentStock = lsl[0];
+        currentStock = shown[0];
         sell_buy.parent = currentStock.node;
         currentStock.node.SetAsFirstSibling();
         sell_buy.gameObject.SetActive(true);
@@ -692,8 +692,8 @@ public class ViewStock : MonoBehaviour {
             }
             else
             {
-                double hadcostone = currentStock.currentPrice * (player.rose + 1);
-                buynum = Math.Floor(player.currentGold / hadcostone);
+                double costOne = currentStock.currentPrice * (player.rose + 1);
+                buynum = Math.Floor(player.currentGold / costOne);
                 currentBuyNum = buynum;
             }
         }
@@ -749,19 +749,19 @@ public class ViewStock : MonoBehaviour {
             // The fee is player.rose times the gross amount and is added on buying. On selling it
             // is subtracted from the proceeds.
             double needcost = currentStock.currentPrice * num;
-            double rose = needcost * player.rose;
-            if (needcost + rose > player.currentGold)
+            double fee = needcost * player.rose;
+            if (needcost + fee > player.currentGold)
             {
                 ShowTip("资金不足");
             }
             else
             {
-                ShowTip("你花费了" + GetNum(needcost + rose) + "元买入\n<color=red>" + currentStock.nickName + "</color>×" + GetNum(num) + "\n其中交易费用收取" + GetNum(rose)+"元");
+                ShowTip("你花费了" + GetNum(needcost + fee) + "元买入\n<color=red>" + currentStock.nickName + "</color>×" + GetNum(num) + "\n其中交易费用收取" + GetNum(fee)+"元");
                 currentStock.count += num;
                 // Weighted average cost. The fee is left out, and count has already been raised by
                 // num. Holding 100 at 50 and buying 100 at 80 gives (50*100 + 8000) / 200 = 65.
                 currentStock.averageCost = (currentStock.averageCost * (currentStock.count - num) + needcost) / currentStock.count;
-                player.currentGold -= needcost + rose;
+                player.currentGold -= needcost + fee;
                 UpdateStockText(currentStock, -1);
                 UpdateUI();
                 transform.Find(panel).gameObject.SetActive(false);
@@ -775,10 +775,10 @@ public class ViewStock : MonoBehaviour {
             }
             else
             {
-                double rosecost = currentStock.currentPrice * num;
-                double rose = rosecost * player.rose;
-                ShowTip("你卖掉了<color=red>" + currentStock.nickName + "</color>×" + GetNum(num)  +"\n获得了" + GetNum(rosecost-rose)+"元\n其中交易费用收取" + GetNum(rose)+"元");
-                player.currentGold += Math.Floor(rosecost - rose);
+                double proceeds = currentStock.currentPrice * num;
+                double fee = proceeds * player.rose;
+                ShowTip("你卖掉了<color=red>" + currentStock.nickName + "</color>×" + GetNum(num)  +"\n获得了" + GetNum(proceeds-fee)+"元\n其中交易费用收取" + GetNum(fee)+"元");
+                player.currentGold += Math.Floor(proceeds - fee);
                 // Selling leaves averageCost untouched, so the remaining shares keep their buy-in
                 // cost. When the count reaches zero, the list shows "0".
                 currentStock.count -= num;
@@ -1086,11 +1086,11 @@ public class ViewStock : MonoBehaviour {
         if (yes)
         {
             MagicBox magicBox = mbox[content];
-            double nub = magicBox.chance + player.addBoxFinish;
+            double winChance = magicBox.chance + player.addBoxFinish;
             // The integer overload gives 1 to 99. The box wins when the roll is at most its chance
             // plus the CDK bonus, so a combined chance of 99 or more always wins.
             int rand = UnityEngine.Random.Range(1, 100);
-            if (rand <= nub)
+            if (rand <= winChance)
             {
                 ShowTip("成功,资金增加" + magicBox.winShift + "%");
                 music.Play("魔盒盈利");
@@ -1250,10 +1250,10 @@ public class ViewStock : MonoBehaviour {
         double num = 0;
         // Cost of one share including the fee. Each +/- step is 10% of what the cash could buy, or
         // 10% of the holding when selling.
-        double rose = currentStock.currentPrice * (player.rose + 1);
+        double costOne = currentStock.currentPrice * (player.rose + 1);
         if (buy)
         {
-            double maybuy = player.currentGold / rose;
+            double maybuy = player.currentGold / costOne;
             num = maybuy * 0.1;
         }
         else
@@ -1263,7 +1263,7 @@ public class ViewStock : MonoBehaviour {
         c += add ? num : -num;
         if (add)
         {
-            double maybuy = player.currentGold / rose;
+            double maybuy = player.currentGold / costOne;
             if (!buy)
             {
                 maybuy = currentCount;
@@ -1473,8 +1473,8 @@ public class ViewStock : MonoBehaviour {
     }
     private void Ranklist(int state)
     {
-        Image weekNot = transform.Find("Ranklist/local").GetComponent<Image>();
-        Image monthNot = transform.Find("Ranklist/player").GetComponent<Image>();
+        Image localImage = transform.Find("Ranklist/local").GetComponent<Image>();
+        Image playerImage = transform.Find("Ranklist/player").GetComponent<Image>();
         r.gold = player.allGold;
         if(state==0)
         {
@@ -1482,14 +1482,14 @@ public class ViewStock : MonoBehaviour {
         }
         else if(state==1)
         {
-            weekNot.sprite =  Resources.Load<Sprite>("Config/Icon/世界富豪排行榜灰");
-            monthNot.sprite = Resources.Load<Sprite>("Config/Icon/玩家排行榜蓝");
+            localImage.sprite =  Resources.Load<Sprite>("Config/Icon/世界富豪排行榜灰");
+            playerImage.sprite = Resources.Load<Sprite>("Config/Icon/玩家排行榜蓝");
             this.GetComponentInParent<HelloBmob>().FindAllDeveloper();
         }
         else if(state==2)
         {
-            weekNot.sprite =  Resources.Load<Sprite>("Config/Icon/世界富豪排行榜蓝");
-            monthNot.sprite = Resources.Load<Sprite>("Config/Icon/玩家排行榜灰");
+            localImage.sprite =  Resources.Load<Sprite>("Config/Icon/世界富豪排行榜蓝");
+            playerImage.sprite = Resources.Load<Sprite>("Config/Icon/玩家排行榜灰");
             UpdateRank();
         }
     }
@@ -1500,16 +1500,16 @@ public class ViewStock : MonoBehaviour {
     /// </summary>
     private void UpdateRank(List<Rank> l=null)
     {
-        bool showt = true;
-        Rank tr = r;
+        bool local = true;
+        Rank playerEntry = r;
         if (l == null)
         {
             l = rank.ToList();
         }
         else
         {
-            showt = false;
-            tr = l.FirstOrDefault(t => t.id == SystemInfo.deviceUniqueIdentifier);
+            local = false;
+            playerEntry = l.FirstOrDefault(t => t.id == SystemInfo.deviceUniqueIdentifier);
         }
         bool isopen1 = true;
         bool isopen2 = true;
@@ -1517,55 +1517,55 @@ public class ViewStock : MonoBehaviour {
         // Ranks are reassigned from position after sorting by gold, descending.
         l = l.OrderByDescending(t => t.gold).ToList();
         int textnum = -1;
-        bool tp = false;
+        bool inTopTen = false;
         int selectIndex = 0;
         int length = 10;
         if (l.Count < 10)
         {
             length = l.Count;
         }
-        double tpricknum = r.rank;
-        string tpricknick = tr == null? player.nickName : tr.nickName;
+        double playerRankNum = r.rank;
+        string playerNick = playerEntry == null? player.nickName : playerEntry.nickName;
         for (int i = 0; i < length; i++)
         {
-            Rank tpr = l[i];
-            tpr.rank = i + 1;
+            Rank entry = l[i];
+            entry.rank = i + 1;
             textnum += 1;
-            if (tpricknick == tpr.nickName)
+            if (playerNick == entry.nickName)
             {
-                tp = true;
-                tpricknum = tpr.rank;
+                inTopTen = true;
+                playerRankNum = entry.rank;
                 isopen1 = false;
                 isopen2 = false;
                 isopen3 = false;
                 selectIndex = textnum;
-                if (tr == null)
+                if (playerEntry == null)
                 {
-                    r.rank = tpr.rank;
-                    r.gold = tpr.gold;
-                    r.nickName = tpr.nickName;
+                    r.rank = entry.rank;
+                    r.gold = entry.gold;
+                    r.nickName = entry.nickName;
                 }
             }
-            UseText(transform.Find("Ranklist/Image/Ranklist"+textnum+"/rank").GetComponent<Text>(), GetNum(tpr.rank));
-            UseText(transform.Find("Ranklist/Image/Ranklist" + textnum + "/nickname").GetComponent<Text>(), tpr.nickName);
-            UseText(transform.Find("Ranklist/Image/Ranklist" + textnum + "/gold").GetComponent<Text>(), GetNum(tpr.gold));
+            UseText(transform.Find("Ranklist/Image/Ranklist"+textnum+"/rank").GetComponent<Text>(), GetNum(entry.rank));
+            UseText(transform.Find("Ranklist/Image/Ranklist" + textnum + "/nickname").GetComponent<Text>(), entry.nickName);
+            UseText(transform.Find("Ranklist/Image/Ranklist" + textnum + "/gold").GetComponent<Text>(), GetNum(entry.gold));
         }
         //第一纬度 是否满了十个人 第二纬度 最后一位数是不是小于10 第三纬度 最后一名是玩家本人 
-        int tprindex = 0;
-        if (tr == null)
+        int playerIndex = 0;
+        if (playerEntry == null)
         {
-            tr = l.FirstOrDefault(t => t.nickName == r.nickName);
-            tprindex = l.IndexOf(r);
+            playerEntry = l.FirstOrDefault(t => t.nickName == r.nickName);
+            playerIndex = l.IndexOf(r);
         }
         else
         {
-            tprindex = l.IndexOf(tr);
+            playerIndex = l.IndexOf(playerEntry);
         }
-        if (tprindex > 0)
+        if (playerIndex > 0)
         {
-            tpricknum = l[tprindex].rank;
+            playerRankNum = l[playerIndex].rank;
         }
-        if (tr == null)
+        if (playerEntry == null)
         {
             selectIndex = -1;
             ShowTip("游戏超过一年将会计入排行榜");
@@ -1575,28 +1575,28 @@ public class ViewStock : MonoBehaviour {
         }
         else
         {
-            if (tpricknum > 10 || (!tp))
+            if (playerRankNum > 10 || (!inTopTen))
             {
-                if (tprindex != -1)
+                if (playerIndex != -1)
                 {
-                    // Needs tprindex above zero to have an entry above. The check only excludes
+                    // Needs playerIndex above zero to have an entry above. The check only excludes
                     // -1.
-                    up = l[tprindex - 1];
+                    up = l[playerIndex - 1];
                     //可能为空
-                    if (tprindex > l.Count - 2)
+                    if (playerIndex > l.Count - 2)
                     {
                         down = null;
                     }
                     else
                     {
-                        down = l[tprindex + 1];
+                        down = l[playerIndex + 1];
                     }
                     textnum += 1;
-                    if(!showt)
+                    if(!local)
                     { 
-                        up.rank = tprindex;
+                        up.rank = playerIndex;
                     }
-                    if (tprindex == 10)
+                    if (playerIndex == 10)
                     {
                         isopen1 = false;
                     }
@@ -1608,15 +1608,15 @@ public class ViewStock : MonoBehaviour {
                         UseText(transform.Find("Ranklist/Image/Ranklist" + textnum + "/gold").GetComponent<Text>(), GetNum(up.gold));
                     }
                     textnum += 1;
-                    tr.rank = up.rank + 1;
+                    playerEntry.rank = up.rank + 1;
                     selectIndex = textnum;
-                    UseText(transform.Find("Ranklist/Image/Ranklist" + textnum + "/rank").GetComponent<Text>(), GetNum(tr.rank));
-                    UseText(transform.Find("Ranklist/Image/Ranklist" + textnum + "/nickname").GetComponent<Text>(), tr.nickName);
-                    UseText(transform.Find("Ranklist/Image/Ranklist" + textnum + "/gold").GetComponent<Text>(), GetNum(tr.gold));
+                    UseText(transform.Find("Ranklist/Image/Ranklist" + textnum + "/rank").GetComponent<Text>(), GetNum(playerEntry.rank));
+                    UseText(transform.Find("Ranklist/Image/Ranklist" + textnum + "/nickname").GetComponent<Text>(), playerEntry.nickName);
+                    UseText(transform.Find("Ranklist/Image/Ranklist" + textnum + "/gold").GetComponent<Text>(), GetNum(playerEntry.gold));
                     textnum += 1;
                     if (down != null)
                     {
-                        if(!showt)
+                        if(!local)
                         {
                             down.rank = up.rank+2;
                         }
@@ -1649,14 +1649,14 @@ public class ViewStock : MonoBehaviour {
         FinishFind(selectIndex);
     }
     /// <summary>
-    /// Highlights only the row at shiftindex. A value of -1 clears every highlight across all 13
+    /// Highlights only the row at selectIndex. A value of -1 clears every highlight across all 13
     /// rows.
     /// </summary>
-    private void FinishFind(int shiftindex)
+    private void FinishFind(int selectIndex)
     {
         for(int i=0; i<=12 ; i++)
         {
-            transform.Find("Ranklist/Image/Ranklist" + i + "/Selection").gameObject.SetActive(shiftindex==i);
+            transform.Find("Ranklist/Image/Ranklist" + i + "/Selection").gameObject.SetActive(selectIndex==i);
         }
     }
     private void Finish()
